@@ -1,0 +1,7 @@
+namespace AppInstaller.Utility
+{
+    interface ISwitchable
+    {
+        void UtilizeState(object state);
+    }
+}
