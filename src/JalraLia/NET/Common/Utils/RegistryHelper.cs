@@ -187,7 +187,7 @@ namespace JalraLia.NET.Common.Utils
             
             try
             {
-                Registry.CurrentUser.DeleteSubKeyTree(RegistryHelper.strProgramKey + "\\" + key);
+                Registry.CurrentUser.DeleteSubKeyTree(RegistryHelper.strProgramKey + key);
             }
             catch (System.Exception)
             {
